@@ -1,0 +1,495 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using PCLStorage;
+using Plugin.SimpleAudioPlayer;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Color = Xamarin.Forms.Color;
+using Device = Xamarin.Forms.Device;
+using FileSystem = PCLStorage.FileSystem;
+
+namespace QuanoVel
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Stage1 : ContentPage
+    {
+        private readonly Random rnd = new Random();
+        private List<string> NewshuffledList;
+        private int QustionNumber = 1;
+        private int score;
+        private int scoring;
+        private string ShuffleMode = "On";
+        private string line1;
+        private string selectedLevel;
+        private string SoundMode = "true";
+        private bool NoSynonym;
+        private readonly string PracticeName1;
+        private readonly string StageName;
+
+        public Stage1(string practiceName, string stageName)
+        {
+            InitializeComponent();
+            PracticeName.Text = practiceName + " - " + stageName;
+            PracticeName1 = practiceName;
+            StageName = stageName;
+            ReadSelectedLevel();
+            ClickFucn();
+            Score.Text = score + "/15";
+            ReadSound();
+            StageQuestion.Text = "Question " + QustionNumber;
+        }
+
+        private void ClickFucn()
+        {
+            Word1F.GestureRecognizers.Add(new TapGestureRecognizer
+            {
+                Command = new Command(() =>
+                {
+                    Word1F.BackgroundColor = Color.FromHex("#E7641A");
+                    Word1F.BorderColor = Color.FromHex("#E7641A");
+                    Word1F.IsEnabled = false;
+                    Word2F.IsEnabled = false;
+                    Word3F.IsEnabled = false;
+                    Word4F.IsEnabled = false;
+                    if (!NoSynonym)
+                    {
+                        scoring++;
+                        StartTimer();
+                    }
+                })
+            });
+            Word2F.GestureRecognizers.Add(new TapGestureRecognizer
+            {
+                Command = new Command(() =>
+                {
+                    scoring = 0;
+                    Word1F.BackgroundColor = Color.FromHex("#E7641A");
+                    Word1F.BorderColor = Color.FromHex("#E7641A");
+                    Word1F.IsEnabled = false;
+                    Word2F.IsEnabled = false;
+                    Word3F.IsEnabled = false;
+                    Word4F.IsEnabled = false;
+                    Word2.TextColor = Color.Red;
+                    Word2.Text = Word2.Text + "  X";
+                    StartTimer();
+                })
+            });
+            Word3F.GestureRecognizers.Add(new TapGestureRecognizer
+            {
+                Command = new Command(() =>
+                {
+                    scoring = 0;
+                    Word1F.BackgroundColor = Color.FromHex("#E7641A");
+                    Word1F.BorderColor = Color.FromHex("#E7641A");
+                    Word1F.IsEnabled = false;
+                    Word2F.IsEnabled = false;
+                    Word3F.IsEnabled = false;
+                    Word4F.IsEnabled = false;
+                    Word3.TextColor = Color.Red;
+                    Word3.Text = Word3.Text + "  X";
+                    StartTimer();
+                })
+            });
+            Word4F.GestureRecognizers.Add(new TapGestureRecognizer
+            {
+                Command = new Command(() =>
+                {
+                    scoring = 0;
+                    Word1F.BackgroundColor = Color.FromHex("#E7641A");
+                    Word1F.BorderColor = Color.FromHex("#E7641A");
+                    Word1F.IsEnabled = false;
+                    Word2F.IsEnabled = false;
+                    Word3F.IsEnabled = false;
+                    Word4F.IsEnabled = false;
+                    Word4.TextColor = Color.Red;
+                    Word4.Text = Word4.Text + "  X";
+                    StartTimer();
+                })
+            });
+        }
+
+        private void Close_OnClick(object sender, EventArgs e)
+        {
+            ShowExitDialog();
+        }
+
+        private void Close_OnFinish(object sender, EventArgs e)
+        {
+            Navigation.PopModalAsync();
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            OnBackButtonClicked();
+            // Return true if you don't want to navigate backward.
+            return true;
+        }
+
+        private void OnBackButtonClicked()
+        {
+            ShowExitDialog();
+        }
+
+        protected override void OnDisappearing()
+        {
+            close.IsEnabled = false;
+            Mute.IsEnabled = false;
+            UnMute.IsEnabled = false;
+        }
+
+        protected override void OnAppearing()
+        {
+            close.IsEnabled = true;
+            UnMute.IsEnabled = true;
+            Mute.IsEnabled = true;
+        }
+
+        private async void Speak_Clicked(object sender, EventArgs e)
+        {
+            var text = Word.Text;
+            Speak.IsEnabled = false;
+            await TextToSpeech.SpeakAsync(text);
+            Speak.IsEnabled = true;
+        }
+
+        private async void StartTimer()
+        {
+            NoSynonym = false;
+            var assembly = typeof(App).GetTypeInfo().Assembly;
+            if (scoring == 0)
+            {
+
+                if (SoundMode == "true")
+                {
+                    var stream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
+                    var player = CrossSimpleAudioPlayer.Current;
+                    player.Load(stream);
+                    player.Play();
+                }
+                var timeout = 50u;
+                await Word1F.TranslateTo(-15, 0, timeout);
+                await Word1F.TranslateTo(15, 0, timeout);
+                await Word1F.TranslateTo(-10, 0, timeout);
+                await Word1F.TranslateTo(10, 0, timeout);
+                await Word1F.TranslateTo(-5, 0, timeout);
+                await Word1F.TranslateTo(5, 0, timeout);
+                Word1F.TranslationX = 0;
+            }
+            else if (scoring == 1)
+            {
+                if (SoundMode == "true")
+                {
+                    var stream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
+                    var player = CrossSimpleAudioPlayer.Current;
+                    player.Load(stream);
+                    player.Play();
+                }
+            }
+
+            await Task.Delay(1000);
+            if (QustionNumber > 14)
+            {
+
+                if (scoring == 1)
+                {
+                    score++;
+                    scoring = 0;
+                    Score.Text = score + "/15";
+                }
+                await Navigation.PushModalAsync(new Result(PracticeName1, StageName, score));
+            }
+            else
+            {
+                if (scoring == 1)
+                {
+                    score++;
+                    scoring = 0;
+                }
+                QustionNumber++;
+                Score.Text = score + "/15";
+                StageQuestion.Text = "Question " + QustionNumber;
+
+                GetWords();
+            }
+        }
+
+        private async void ShowExitDialog()
+        {
+            if (await DisplayAlert("Do you want to exit the Quiz?",
+                "You will lose all your progress in this Quiz", "Yes", "No"))
+            {
+                close.Play();
+            }
+        }
+
+        private static readonly Random rng = new Random();
+
+        public static List<string> Randomize(List<string> list)
+        {
+            var randomBytes = new byte[list.Count];
+            rng.NextBytes(randomBytes);
+            var listArray = list.ToArray();
+            Array.Sort(randomBytes, listArray);
+            return listArray.ToList();
+        }
+
+        public static async Task<string> ReadFileContent(string fileName, IFolder rootFolder)
+        {
+            var doesFileExist = await rootFolder.CheckExistsAsync(fileName);
+            string text = null;
+            if (doesFileExist == ExistenceCheckResult.FileExists)
+            {
+                var file = await rootFolder.GetFileAsync(fileName);
+                text = await file.ReadAllTextAsync();
+            }
+
+            return text;
+        }
+
+        private void MuteUnMute_OnClick(object sender, EventArgs e)
+        {
+            if (SoundMode == "false")
+            {
+                Mute.IsVisible = false;
+                UnMute.IsVisible = true;
+                SoundMode = "true";
+                UnMute.Play();
+                WriteSound();
+            }
+            else
+            {
+                Mute.IsVisible = true;
+                UnMute.IsVisible = false;
+                SoundMode = "false";
+                Mute.Play();
+                WriteSound();
+            }
+        }
+
+        public async Task WriteLastPractice(int lvl)
+        {
+            var file = await FileSystem.Current.LocalStorage
+                .CreateFolderAsync("LastPracticeLevel" + lvl, CreationCollisionOption.OpenIfExists);
+
+            var folder = await file.CreateFileAsync("LastPracticeLevel" + lvl + ".txt",
+                CreationCollisionOption.ReplaceExisting);
+
+            await folder.WriteAllTextAsync(PracticeName.Text);
+        }
+
+        private async Task ReadSelectedLevel()
+        {
+            var file = await FileSystem.Current.LocalStorage
+                .CreateFolderAsync("SelectedLevel", CreationCollisionOption.OpenIfExists);
+            var f = await ReadFileContent("SelectedLevel.txt", file);
+
+            if (f.Contains("1"))
+            {
+                selectedLevel = "Level_1";
+                await WriteLastPractice(1);
+            }
+            else if (f.Contains("2"))
+            {
+                selectedLevel = "Level_2";
+                await WriteLastPractice(2);
+            }
+            else
+            {
+                selectedLevel = "Level_3";
+                await WriteLastPractice(3);
+            }
+
+            GetWords();
+        }
+
+        public async Task WriteSound()
+        {
+            var file = await FileSystem.Current.LocalStorage
+                .CreateFolderAsync("SoundMode", CreationCollisionOption.OpenIfExists);
+
+            var folder = await file.CreateFileAsync("SoundMode.txt",
+                CreationCollisionOption.ReplaceExisting);
+
+            await folder.WriteAllTextAsync(SoundMode);
+        }
+
+        private async Task ReadSound()
+        {
+            var file = await FileSystem.Current.LocalStorage
+                .CreateFolderAsync("SoundMode", CreationCollisionOption.OpenIfExists);
+            var f = await ReadFileContent("SoundMode.txt", file);
+
+            if (f == null)
+            {
+                SoundMode = "true";
+            }
+            else
+            {
+                SoundMode = "false";
+            }
+
+            if (SoundMode == "true")
+            {
+                Mute.IsVisible = true;
+                UnMute.IsVisible = false;
+            }
+            else
+            {
+                Mute.IsVisible = false;
+                UnMute.IsVisible = true;
+            }
+        }
+
+        private void GetWords()
+        {
+            var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
+            var stream1 = assembly1.GetManifestResourceStream("QuanoVel." + selectedLevel + "." +
+                                                              PracticeName1 + ".txt");
+            var reader1 = new System.IO.StreamReader(stream1);
+            var allConstants1 = reader1.ReadToEnd().ToString();
+
+            var wordsListStage = new List<string>
+            {
+                allConstants1.Split('\n')[0],
+                allConstants1.Split('\n')[1],
+                allConstants1.Split('\n')[2],
+                allConstants1.Split('\n')[3],
+                allConstants1.Split('\n')[4],
+                allConstants1.Split('\n')[5],
+                allConstants1.Split('\n')[6],
+                allConstants1.Split('\n')[7],
+                allConstants1.Split('\n')[8],
+                allConstants1.Split('\n')[9],
+                allConstants1.Split('\n')[10],
+                allConstants1.Split('\n')[11],
+                allConstants1.Split('\n')[12],
+                allConstants1.Split('\n')[13],
+                allConstants1.Split('\n')[14]
+            };
+
+            // Shuffle the list
+            if (ShuffleMode == "On")
+            {
+                NewshuffledList = Randomize(wordsListStage);
+                ShuffleMode = "Off";
+            }
+
+            RandomRowFucn();
+            line1 = NewshuffledList[QustionNumber - 1];
+            Word.Text = line1.Split(',')[0];
+            Word1.Text = line1.Split(',')[2];
+
+            if (Word1.Text == " " || Word1.Text == null)
+            {
+                NoSynonym = true;
+                Random1.FontSize = 0;
+                Word2F.IsVisible = false;
+                Word3F.IsVisible = false;
+                Word4F.IsVisible = false;
+                Word1.Text = "No synonym!!";
+                Device.StartTimer(TimeSpan.FromMilliseconds(500f), () =>
+                {
+                    scoring++;
+                    Word1F.BackgroundColor = Color.FromHex("#E7641A");
+                    Word1F.BorderColor = Color.FromHex("#E7641A");
+                    Word1F.IsEnabled = false;
+                    Word2F.IsEnabled = false;
+                    Word3F.IsEnabled = false;
+                    Word4F.IsEnabled = false;
+                    StartTimer();
+                    return false;
+                });
+            }
+            else
+            {
+                RandomRowFucn();
+                GetRandomWords();
+                Word2F.IsVisible = true;
+                Word3F.IsVisible = true;
+                Word4F.IsVisible = true;
+            }
+
+            if (Word.Text.Length >= 17)
+                Word1.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+            else
+                Word1.FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label));
+
+            if (Word1.Text.Length >= 15)
+                Word1.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+            else
+                Word1.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+            Word1F.BackgroundColor = Color.White;
+            Word1F.BorderColor = Color.Black;
+            Word1F.IsEnabled = true;
+            Word2F.IsEnabled = true;
+            Word3F.IsEnabled = true;
+            Word4F.IsEnabled = true;
+            Word2.TextColor = Color.Black;
+            Word3.TextColor = Color.Black;
+            Word4.TextColor = Color.Black;
+
+            reader1.Dispose();
+        }
+
+        private void GetRandomWords()
+        {
+            var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
+            var stream1 = assembly1.GetManifestResourceStream("QuanoVel.AllWords.AllWords.txt");
+            var reader1 = new System.IO.StreamReader(stream1);
+            var allConstants1 = reader1.ReadToEnd().ToString();
+            var randomWord = allConstants1.Split('\n')[rnd.Next(0, 1515)];
+            Word2.Text = randomWord.Split(',')[2];
+
+            var randomWord1 = allConstants1.Split('\n')[rnd.Next(1515, 3030)];
+            Word3.Text = randomWord1.Split(',')[2];
+
+            var randomWord2 = allConstants1.Split('\n')[rnd.Next(3030, 4545)];
+            Word4.Text = randomWord2.Split(',')[2];
+
+            if (Word2.Text == " " || Word2.Text == null || Word2.Text == Word1.Text)
+            {
+                GetRandomWords();
+            }
+
+            if (Word3.Text == " " || Word3.Text == null || Word3.Text == Word1.Text)
+            {
+                GetRandomWords();
+            }
+
+            if (Word4.Text == " " || Word4.Text == null || Word4.Text == Word1.Text)
+            {
+                GetRandomWords();
+            }
+
+            if (Word2.Text.Length >= 15)
+                Word2.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+            else
+                Word2.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+
+            if (Word3.Text.Length >= 15)
+                Word3.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+            else
+                Word3.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+
+            if (Word4.Text.Length >= 15)
+                Word4.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+            else
+                Word4.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+
+            reader1.Dispose();
+        }
+
+        private void RandomRowFucn()
+        {
+            var randomList = Randomize(new List<string> {"0", "1", "2", "3"});
+            Random1.FontSize = Convert.ToInt32(randomList[0]);
+            Random2.FontSize = Convert.ToInt32(randomList[1]);
+            Random3.FontSize = Convert.ToInt32(randomList[2]);
+            Random4.FontSize = Convert.ToInt32(randomList[3]);
+        }
+    }
+}
