@@ -71,6 +71,7 @@ namespace QuanoVel.Tests
             Assert.StartsWith("== PracticePage", Run("tap Level2"));
             Assert.Equal("Level 2", Saved("SelectedLevel"));
             Assert.Equal("Level 2", Text("LevelName"));
+            Assert.Equal(string.Concat(Enumerable.Repeat("0/0/0,", 100)), Saved("Level_2-practices-Score"));
             Assert.StartsWith("== SelectLevel", Run("back"));
         }
 
