@@ -23,7 +23,7 @@ namespace QuanoVel
         private async Task ReadSelectedLevel()
         {
             IFolder ISelectedLevel = await FileSystem.Current.LocalStorage.CreateFolderAsync("SelectedLevel", CreationCollisionOption.OpenIfExists);
-            string SelectedLevel = await ReadFileContent("SelectedLevel.txt", ISelectedLevel);
+            string SelectedLevel = await Result.ReadFileContent("SelectedLevel.txt", ISelectedLevel);
             if (SelectedLevel.Contains("1"))
             {
                 selectedLevel = "Level_1";
@@ -44,7 +44,7 @@ namespace QuanoVel
         private async Task ReadScore()
         {
             IFolder PracticesStages = await FileSystem.Current.LocalStorage.CreateFolderAsync(selectedLevel + "-practices-Score", CreationCollisionOption.OpenIfExists);
-            PracticesScores = await ReadFileContent(selectedLevel + "-practices-Score.txt", PracticesStages);
+            PracticesScores = await Result.ReadFileContent(selectedLevel + "-practices-Score.txt", PracticesStages);
             if (PracticesScores == null)
             {
                 PracticesScores = string.Concat(Enumerable.Repeat("0/0/0,", 100));
@@ -103,18 +103,6 @@ namespace QuanoVel
                 })
             });
             return frame;
-        }
-
-        public static async Task<string> ReadFileContent(string fileName, IFolder rootFolder)
-        {
-            ExistenceCheckResult IsFileSaved = await rootFolder.CheckExistsAsync(fileName);
-            string str = null;
-            if (IsFileSaved == ExistenceCheckResult.FileExists)
-            {
-                var TheFile = await rootFolder.GetFileAsync(fileName);
-                str = await TheFile.ReadAllTextAsync();
-            }
-            return str;
         }
 
         protected override bool OnBackButtonPressed()

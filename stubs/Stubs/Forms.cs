@@ -341,13 +341,8 @@ namespace Xamarin.Forms
             await Phone.OpenAlert(new Alert(title, message, accept, cancel)) == accept;
 
         public Task<string> DisplayPromptAsync(string title, string message, string accept = "OK", string cancel = "Cancel",
-            string placeholder = null, int maxLength = -1, Keyboard keyboard = null, string initialValue = "") =>
+            string placeholder = null, int maxLength = -1, string initialValue = "") =>
             Phone.OpenAlert(new Alert(title, message, accept, cancel) { IsPrompt = true });
-    }
-
-    public class Keyboard
-    {
-        public static Keyboard Telephone { get; } = new Keyboard();
     }
 
     public class ContentPage : Page

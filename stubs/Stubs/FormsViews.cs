@@ -109,7 +109,6 @@ namespace Xamarin.Forms
         public double FontSize { get => Get(14d); set => Set(value); }
         public int MaxLength { get => Get(int.MaxValue); set => Set(value); }
         public TextAlignment HorizontalTextAlignment { get => Get(TextAlignment.Start); set => Set(value); }
-        public Keyboard Keyboard { get; set; }
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
 

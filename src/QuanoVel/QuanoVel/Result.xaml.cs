@@ -98,6 +98,7 @@ namespace QuanoVel
 
         void AnimationView_OnFinish(object sender, EventArgs e)
         {
+            OnBackButtonClicked();
         }
 
         private async Task ReadScore()

@@ -329,7 +329,7 @@ namespace QuanoVel
             }
             else
             {
-                SoundMode = "false";
+                SoundMode = f;
             }
 
             if (SoundMode == "true")
@@ -414,9 +414,9 @@ namespace QuanoVel
             }
 
             if (Word.Text.Length >= 17)
-                Word1.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+                Word.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
             else
-                Word1.FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label));
+                Word.FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label));
 
             if (Word1.Text.Length >= 15)
                 Word1.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
