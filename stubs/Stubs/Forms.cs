@@ -205,7 +205,6 @@ namespace Xamarin.Forms
         public double RotationY { get => Get(0d); set => Set(value); }
         public double TranslationX { get => Get(0d); set => Set(value); }
         public double TranslationY { get => Get(0d); set => Set(value); }
-        public bool IsFocused { get; private set; }
 
         public Style Style
         {
@@ -233,7 +232,6 @@ namespace Xamarin.Forms
 
         public bool Focus()
         {
-            IsFocused = true;
             Focused?.Invoke(this, new FocusEventArgs(this, true));
             return true;
         }
@@ -256,14 +254,8 @@ namespace Xamarin.Forms
     public class TapGestureRecognizer : Element, IGestureRecognizer
     {
         public ICommand Command { get; set; }
-        public object CommandParameter { get; set; }
-        public event EventHandler Tapped;
 
-        internal void SendTapped(View sender)
-        {
-            if (Command != null && Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
-            Tapped?.Invoke(sender, EventArgs.Empty);
-        }
+        internal void SendTapped() => Command?.Execute(null);
     }
 
     public class Command : ICommand
@@ -282,14 +274,12 @@ namespace Xamarin.Forms
         Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
         Task<Page> PopModalAsync(bool animated);
-        IReadOnlyList<Page> ModalStack { get; }
     }
 
     /// <summary>The app's one modal stack: a push covers the top page, a pop uncovers it.</summary>
     class ModalNavigation : INavigation
     {
         internal static readonly List<Page> Stack = new List<Page>();
-        public IReadOnlyList<Page> ModalStack => Stack;
 
         static Page Top => Stack.Count > 0 ? Stack[Stack.Count - 1] : Application.Current?.MainPage;
 
@@ -431,8 +421,6 @@ namespace Xamarin.Forms
             Animate(view, length, () => view.RotationY = rotation);
         public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null) =>
             Animate(view, length, () => { view.TranslationX = x; view.TranslationY = y; });
-        public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null) =>
-            Animate(view, length, () => view.Opacity = opacity);
     }
 }
 

@@ -136,12 +136,8 @@ namespace Xamarin.Forms
         public Easing(Func<double, double> easingFunc) { ease = easingFunc; }
         public double Ease(double v) => ease(v);
 
-        public static readonly Easing Linear = new Easing(x => x);
         public static readonly Easing SinIn = new Easing(x => 1 - Math.Cos(x * Math.PI / 2));
         public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI / 2));
-        public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2 + 0.5);
-        public static readonly Easing CubicIn = new Easing(x => x * x * x);
-        public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
         public static readonly Easing CubicInOut = new Easing(x => x < 0.5 ? 4 * x * x * x : Math.Pow(2 * x - 2, 3) / 2 + 1);
     }
 

@@ -105,17 +105,13 @@ namespace Xamarin.Forms
         }
         public string Placeholder { get => Get<string>(); set => Set(value); }
         public Color TextColor { get => Get(Color.Default); set => Set(value); }
-        public Color PlaceholderColor { get => Get(Color.Default); set => Set(value); }
         public double FontSize { get => Get(14d); set => Set(value); }
         public int MaxLength { get => Get(int.MaxValue); set => Set(value); }
         public TextAlignment HorizontalTextAlignment { get => Get(TextAlignment.Start); set => Set(value); }
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
 
-    public class Entry : InputView
-    {
-        public bool IsPassword { get => Get(false); set => Set(value); }
-    }
+    public class Entry : InputView { }
 
     public class SearchBar : InputView
     {
@@ -153,13 +149,11 @@ namespace Xamarin.Forms
         public View Content { get => Get<View>(); set => Set(Adopt(value)); }
         public ScrollOrientation Orientation { get => Get(ScrollOrientation.Vertical); set => Set(value); }
         public Size ContentSize => Content?.Bounds.Size ?? default;
-        public double ScrollY { get; private set; }
         public event EventHandler<ScrolledEventArgs> Scrolled;
         public override IEnumerable<Element> LogicalChildren => new Element[] { Content };
 
         public void SendScrolled(double x, double y)
         {
-            ScrollY = y;
             Scrolled?.Invoke(this, new ScrolledEventArgs(x, y));
         }
     }

@@ -124,7 +124,7 @@ namespace Stubs
                 case Lottie.Forms.AnimationView animation: animation.Click(); break;
             }
             if (element is View view)
-                foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view);
+                foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped();
         }
 
         void Back()
