@@ -45,18 +45,23 @@ namespace Stubs
         }
 
         /// <summary>Runs the action once after the delay; a settling timer is one the phone waits for after a command.</summary>
-        public static void After(double seconds, Action action, bool settle = false)
+        public static void After(double seconds, Action action, bool settle = false) => At(Now + seconds, action, settle);
+
+        static void At(double due, Action action, bool settle = false)
         {
-            lock (gate) timers.Add(new Timer { Due = Now + seconds, Action = action, Settle = settle });
+            lock (gate) timers.Add(new Timer { Due = due, Action = action, Settle = settle });
         }
 
+        /// <summary>Runs the callback every interval, counted from when it was started, while it returns true.</summary>
         public static void StartTimer(double seconds, Func<bool> callback)
         {
+            var due = Now + seconds;
             void Tick()
             {
-                if (callback()) After(seconds, Tick);
+                due += seconds;
+                if (callback()) At(due, Tick);
             }
-            After(seconds, Tick);
+            At(due, Tick);
         }
 
         /// <summary>Runs what is due, one piece at a time; returns false when nothing was.</summary>

@@ -27,13 +27,20 @@ namespace QuanoVel.Tests
             for (var q = 0; q < questions; q++)
             {
                 var word = Line(Text("Word"));
-                if (Text("Word1") == "No synonym!!") Run("wait 1.7");
-                else
+                if (Text("Word1") != "No synonym!!")
                 {
                     Assert.Contains(Text("Word1"), new[] { word[1], word[2] });
-                    Run("tap Word1F", "wait 1.1");
+                    Run("tap Word1F");
                 }
+                NextQuestion();
             }
+        }
+
+        /// <summary>Lets the quiz move on: the answers are disabled until the next question shows.</summary>
+        void NextQuestion()
+        {
+            Run("wait 0.6");
+            for (var i = 0; i < 30 && Phone.Find("Word1F") is Frame answer && !answer.IsEnabled; i++) Run("wait 0.1");
         }
 
         [Fact]
@@ -121,7 +128,7 @@ namespace QuanoVel.Tests
             Run("tap Word3F");
             Assert.Equal(answers[2] + "  X", Text("Word3"));
             Assert.Equal(Color.FromHex("#E7641A"), Find<Frame>("Word1F").BackgroundColor);
-            Run("wait 1.1");
+            NextQuestion();
             Assert.Equal("0/15", Text("Score"));
             Assert.Equal("Question 2", Text("StageQuestion"));
         }
