@@ -25,7 +25,7 @@ namespace Xamarin.Forms
         public static readonly Color Blue = FromHex("#0000FF");
         public static readonly Color DodgerBlue = FromHex("#1E90FF");
 
-        public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
+        static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
 
         public static Color FromHex(string hex)
         {

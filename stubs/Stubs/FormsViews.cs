@@ -54,10 +54,8 @@ namespace Xamarin.Forms
         public string Text { get => Get<string>(); set => Set(value); }
         public Color TextColor { get => Get(Color.Default); set => Set(value); }
         public double FontSize { get => Get(14d); set => Set(value); }
-        public FontAttributes FontAttributes { get => Get(FontAttributes.None); set => Set(value); }
         public int BorderRadius { get => Get(0); set => Set(value); }
         public int CornerRadius { get => Get(0); set => Set(value); }
-        public Color BorderColor { get => Get(Color.Default); set => Set(value); }
 
         public event EventHandler Clicked, Pressed, Released;
         public void SendPressed() => Pressed?.Invoke(this, EventArgs.Empty);
@@ -69,8 +67,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(ImageButton), null);
         public ImageSource Source { get => Get<ImageSource>(); set => Set(value); }
-        public Aspect Aspect { get => Get(Aspect.AspectFit); set => Set(value); }
-        public int CornerRadius { get => Get(0); set => Set(value); }
 
         public event EventHandler Clicked, Pressed, Released;
         public void SendPressed() => Pressed?.Invoke(this, EventArgs.Empty);
@@ -86,10 +82,7 @@ namespace Xamarin.Forms
         public Aspect Aspect { get => Get(Aspect.AspectFit); set => Set(value); }
     }
 
-    public class BoxView : View
-    {
-        public Color Color { get => Get(Color.Default); set => Set(value); }
-    }
+    public class BoxView : View { }
 
     /// <summary>Entry and SearchBar: setting Text raises TextChanged.</summary>
     public class InputView : View
