@@ -335,7 +335,7 @@ namespace QuanoVel
                 SoundMode = Name;
             }
             
-                if(SoundMode == "true")
+                if(SoundMode == "false")
                 {
                     Mute.IsVisible = true;
                     UnMute.IsVisible = false;

@@ -91,7 +91,9 @@ namespace QuanoVel
                 x += ((VisualElement)e).X;
                 y += ((VisualElement)e).Y;
             }
-            return canvasView.FromPixels(new Rectangle(x, y, element.Width, element.Height));
+            double scaleX = canvasView.CanvasSize.Width / canvasView.Width;
+            double scaleY = canvasView.CanvasSize.Height / canvasView.Height;
+            return new Rectangle(x * scaleX, y * scaleY, element.Width * scaleX, element.Height * scaleY);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace QuanoVel
             double scaleX = skCanvasView.CanvasSize.Width / skCanvasView.Width;
             double scaleY = skCanvasView.CanvasSize.Height / skCanvasView.Height;
 
-            return new Xamarin.Forms.Point(pt.X * scaleX, pt.Y * scaleY);
+            return new Xamarin.Forms.Point(pt.X / scaleX, pt.Y / scaleY);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace QuanoVel
         public PhoneValidate(string phoneNumber)
         {
             InitializeComponent();
-            XPhoneNumber.Text = "رقم الهاتف : " + phoneNumber.Substring(4);
+            XPhoneNumber.Text = "رقم الهاتف : " + phoneNumber.Substring(Math.Min(4, phoneNumber.Length));
             CloseWhenBackgroundIsClicked = false;
             CodeV.Text = "";
             PhoneNumber = phoneNumber;
@@ -38,10 +38,10 @@ namespace QuanoVel
             _highlightForm = new HighlightForm(settings);
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             Otp = RandomNumber(0, 999999).ToString();
-            SendMassageAsync();
+            await SendMassageAsync();
         }
 
         private void EntryFocused(object sender, FocusEventArgs e)
@@ -134,10 +134,17 @@ namespace QuanoVel
 
             string theMassage =  Otp + " is your verification code for Contoso Learning";
 
-            Twilio.Rest.Api.V2010.Account.MessageResource.Create(
-            new Twilio.Types.PhoneNumber(PhoneNumber),
-            from: new Twilio.Types.PhoneNumber("+15550100000"),
-            body: theMassage);
+            try
+            {
+                await Twilio.Rest.Api.V2010.Account.MessageResource.CreateAsync(
+                new Twilio.Types.PhoneNumber(PhoneNumber),
+                from: new Twilio.Types.PhoneNumber("+15550100000"),
+                body: theMassage);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Alert", "Error :" + ex.Message, "ok");
+            }
         }
         async Task WritePhoneValidation()
         {

@@ -287,7 +287,7 @@ namespace QuanoVel
                 SoundMode = "true";
             }
             else { SoundMode = text; }
-            if (SoundMode == "true")
+            if (SoundMode == "false")
             {
                 Mute.IsVisible = true;
                 UnMute.IsVisible = false;

@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Essentials: Launcher prints "open <uri>", TextToSpeech prints "speak <text>".
+// Stand-in for Xamarin.Essentials: Launcher prints "open <uri>" for the web links that the phone's browser takes
+// (it has no other app, so other schemes are not opened), TextToSpeech prints "speak <text>".
 using System.Threading;
 using System.Threading.Tasks;
 using Stubs;
@@ -9,8 +10,9 @@ namespace Xamarin.Essentials
     {
         public static Task<bool> TryOpenAsync(string uri)
         {
-            Phone.Say("open " + uri);
-            return Task.FromResult(true);
+            bool opens = uri.StartsWith("http://") || uri.StartsWith("https://");
+            if (opens) Phone.Say("open " + uri);
+            return Task.FromResult(opens);
         }
     }
 

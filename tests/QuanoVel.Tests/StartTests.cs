@@ -24,7 +24,7 @@ namespace QuanoVel.Tests
             Start();
             Assert.Contains("Image ImageAds [ad1.jpg]", Run("wait 2.6"));
             Run("tap SigmaWeb", "tap FBLogo");
-            Assert.Equal(new[] { "open http://www.company.example/index.html", "open fb://page/000000000000000" }, Phone.Messages);
+            Assert.Equal(new[] { "open http://www.company.example/index.html", "open https://www.facebook.com/000000000000000/" }, Phone.Messages);
             Assert.StartsWith("== SelectLevel", Run("tap StartImg"));
         }
 

@@ -122,11 +122,12 @@ namespace QuanoVel
         {
             Xamarin.Essentials.Launcher.TryOpenAsync("https://www.instagram.com/example.company/");
         }
-        void FBLogo_Clicked(object sender, EventArgs e)
+        async void FBLogo_Clicked(object sender, EventArgs e)
         {
             try
             {
-                Xamarin.Essentials.Launcher.TryOpenAsync("fb://page/000000000000000");
+                if (!await Xamarin.Essentials.Launcher.TryOpenAsync("fb://page/000000000000000"))
+                    await Xamarin.Essentials.Launcher.TryOpenAsync("https://www.facebook.com/000000000000000/");
             }
             catch (Exception ex)
             {

@@ -24,6 +24,7 @@ namespace QuanoVel
         readonly string StageName;
         readonly string PracticeName1;
         bool Clicked = false;
+        bool Closed = false;
         int AdNow = 1;
         public Result(string practiceName, string stageName, int score)
         {
@@ -76,6 +77,7 @@ namespace QuanoVel
         }
         private void OnBackButtonClicked()
         {
+            Closed = true;
             Navigation.PopModalAsync();
             PopupNavigation.Instance.PushAsync(new LoaddingIndicator(), true);
         }
@@ -231,6 +233,7 @@ namespace QuanoVel
         {
             Device.StartTimer(TimeSpan.FromSeconds(7), () =>
             {
+                if (Closed) return false;
                 switch (AdNow)
                 {
                     case 1:

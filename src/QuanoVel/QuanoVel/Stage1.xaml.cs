@@ -332,7 +332,7 @@ namespace QuanoVel
                 SoundMode = f;
             }
 
-            if (SoundMode == "true")
+            if (SoundMode == "false")
             {
                 Mute.IsVisible = true;
                 UnMute.IsVisible = false;
