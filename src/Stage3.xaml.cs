@@ -17,7 +17,7 @@ namespace QuanoVel
     {
         readonly Random rnd = new Random();
 
-        private int QustionNumber = 1;
+        private int QuestionNumber = 1;
         private List<string> NewshuffledList;
         private int score;
         private int scoring;
@@ -37,13 +37,13 @@ namespace QuanoVel
             PracticeName1 = practiceName;
             StageName = stageName;
             ReadSelectedLevel();
-            ClickFucn();
+            ClickFunc();
             Score.Text = score + "/30";
             ReadSound();
-            StageQuestion.Text = "Question " + QustionNumber;
+            StageQuestion.Text = "Question " + QuestionNumber;
         }
         
-        private void ClickFucn()
+        private void ClickFunc()
         {
             Word1F.GestureRecognizers.Add(new TapGestureRecognizer{
                 Command = new Command(() =>
@@ -179,7 +179,7 @@ namespace QuanoVel
                 }
             }
             await Task.Delay(1000);
-            if (QustionNumber >= 15 & PracticeMode == "synonym")
+            if (QuestionNumber >= 15 & PracticeMode == "synonym")
             {
                 if (scoring == 1)
                 {
@@ -205,10 +205,10 @@ namespace QuanoVel
                 else
                 {
                     PracticeMode = "Arabic";
-                    QustionNumber++;
+                    QuestionNumber++;
                 }
 
-                StageQuestion.Text = "Question " +  QustionNumber;
+                StageQuestion.Text = "Question " +  QuestionNumber;
                 GetWords();
             }
         }
@@ -379,7 +379,7 @@ namespace QuanoVel
                 NewshuffledList = Randomize(shuffledList);
                 ShuffleMode = "Off";
             }
-            line1 = NewshuffledList[QustionNumber - 1];
+            line1 = NewshuffledList[QuestionNumber - 1];
             
             Word.Text = line1.Split(',')[0];
             if (PracticeMode == "Arabic")
@@ -415,7 +415,7 @@ namespace QuanoVel
             }
             else
             {
-                RandomRowFucn();
+                RandomRowFunc();
                 GetRandomWords();
                 Word2F.IsVisible = true;
                 Word3F.IsVisible = true;
@@ -520,7 +520,7 @@ namespace QuanoVel
             streamReader.Dispose();
         }
 
-        private void RandomRowFucn()
+        private void RandomRowFunc()
         {
             var Random = Randomize(new List<string> { "0","1","2", "3" });
             Random1.FontSize = Convert.ToInt32(Random[0]);

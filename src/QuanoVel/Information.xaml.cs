@@ -8,7 +8,7 @@ namespace QuanoVel
 		public Information()
 		{
 			InitializeComponent ();
-            ClickFucn();
+            ClickFunc();
 		}
 
         private void Tutorial_Clicked(object sender, EventArgs e)
@@ -26,7 +26,7 @@ namespace QuanoVel
             Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
         }
 
-        void ClickFucn()
+        void ClickFunc()
         {
             SigmaWeb.GestureRecognizers.Add(new Xamarin.Forms.TapGestureRecognizer()
             {

@@ -13,7 +13,7 @@ namespace QuanoVel
         public Introduction()
         {
             InitializeComponent();
-            ClickFucn();
+            ClickFunc();
             Device.StartTimer(TimeSpan.FromSeconds(0.1), () =>
             {
                 clickHere1.Play();
@@ -75,7 +75,7 @@ namespace QuanoVel
         {
             CurrentPage = Children[3];
         }
-        private void ClickFucn()
+        private void ClickFunc()
         {
             Word1F.GestureRecognizers.Add(new TapGestureRecognizer()
             {
@@ -139,7 +139,7 @@ namespace QuanoVel
                     Results();
                 })//end of Command
             });//end of GestureRecognizer
-        }//end of ClickFucn
+        }//end of ClickFunc
         private void Results()
         {
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>

@@ -25,10 +25,10 @@ namespace QuanoVel
         {
             InitializeComponent();
             _scale = StartImg.Scale;
-            ClickFucn();
+            ClickFunc();
             PlayAds();
         }
-        private void ClickFucn()
+        private void ClickFunc()
         {
             SigmaWeb.GestureRecognizers.Add(new TapGestureRecognizer()
             {

@@ -38,7 +38,7 @@ namespace QuanoVel
             }
             LevelName.Text = SelectedLevel;
             await ReadScore();
-            ClickFucn();
+            ClickFunc();
         }
 
         private async Task ReadScore()
@@ -53,7 +53,7 @@ namespace QuanoVel
             }
         }
 
-        private void ClickFucn()
+        private void ClickFunc()
         {
             var assembly = typeof(PracticePage).GetTypeInfo().Assembly;
             for (int i = 1; i <= 100; ++i)

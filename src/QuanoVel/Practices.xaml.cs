@@ -27,7 +27,7 @@ namespace QuanoVel
         public Practices(string practiceName)
         {
             InitializeComponent();
-            ClickFucn();
+            ClickFunc();
             PracticeName.Text = practiceName;
             WordNumber.Text = WordNow.ToString() + "/15";
             ReadSelectedLevel();
@@ -66,7 +66,7 @@ namespace QuanoVel
             await Word1.RotateYTo(-360, timeout);
             Word1.RotationY = 0;
         }
-        private void ClickFucn()
+        private void ClickFunc()
         {
             WordEng.GestureRecognizers.Add(new TapGestureRecognizer
             {

@@ -19,7 +19,7 @@ namespace QuanoVel
     {
         private readonly Random rnd = new Random();
         private List<string> NewshuffledList;
-        private int QustionNumber = 1;
+        private int QuestionNumber = 1;
         private int score;
         private int scoring;
         private string ShuffleMode = "On";
@@ -37,13 +37,13 @@ namespace QuanoVel
             PracticeName1 = practiceName;
             StageName = stageName;
             ReadSelectedLevel();
-            ClickFucn();
+            ClickFunc();
             Score.Text = score + "/15";
             ReadSound();
-            StageQuestion.Text = "Question " + QustionNumber;
+            StageQuestion.Text = "Question " + QuestionNumber;
         }
 
-        private void ClickFucn()
+        private void ClickFunc()
         {
             Word1F.GestureRecognizers.Add(new TapGestureRecognizer
             {
@@ -191,7 +191,7 @@ namespace QuanoVel
             }
 
             await Task.Delay(1000);
-            if (QustionNumber > 14)
+            if (QuestionNumber > 14)
             {
 
                 if (scoring == 1)
@@ -209,9 +209,9 @@ namespace QuanoVel
                     score++;
                     scoring = 0;
                 }
-                QustionNumber++;
+                QuestionNumber++;
                 Score.Text = score + "/15";
-                StageQuestion.Text = "Question " + QustionNumber;
+                StageQuestion.Text = "Question " + QuestionNumber;
 
                 GetWords();
             }
@@ -378,8 +378,8 @@ namespace QuanoVel
                 ShuffleMode = "Off";
             }
 
-            RandomRowFucn();
-            line1 = NewshuffledList[QustionNumber - 1];
+            RandomRowFunc();
+            line1 = NewshuffledList[QuestionNumber - 1];
             Word.Text = line1.Split(',')[0];
             Word1.Text = line1.Split(',')[2];
 
@@ -406,7 +406,7 @@ namespace QuanoVel
             }
             else
             {
-                RandomRowFucn();
+                RandomRowFunc();
                 GetRandomWords();
                 Word2F.IsVisible = true;
                 Word3F.IsVisible = true;
@@ -483,7 +483,7 @@ namespace QuanoVel
             reader1.Dispose();
         }
 
-        private void RandomRowFucn()
+        private void RandomRowFunc()
         {
             var randomList = Randomize(new List<string> {"0", "1", "2", "3"});
             Random1.FontSize = Convert.ToInt32(randomList[0]);

@@ -20,7 +20,7 @@ namespace QuanoVel
         private int scoring = 0;
         private string line1;
         private string selectedLevel;
-        private int QustionNumber = 1;
+        private int QuestionNumber = 1;
         private readonly string PracticeName1;
         private readonly string StageName;
         string ShuffleMode = "On";
@@ -33,12 +33,12 @@ namespace QuanoVel
             PracticeName1 = practiceName;
             StageName = stageName;
             ReadSelectedLevel();
-            ClickFucn();
+            ClickFunc();
             Score.Text = score + "/15";
             ReadSound();
-            StageQuestion.Text = "Question " + QustionNumber;
+            StageQuestion.Text = "Question " + QuestionNumber;
         }
-        private void ClickFucn()
+        private void ClickFunc()
         {
             Word1F.GestureRecognizers.Add(new TapGestureRecognizer
             {
@@ -172,7 +172,7 @@ namespace QuanoVel
             }
             await Task.Delay(1000);
 
-            if(QustionNumber > 14)
+            if(QuestionNumber > 14)
             {
                 if (scoring == 1)
                 {
@@ -189,9 +189,9 @@ namespace QuanoVel
                     score = score + 1;
                     scoring = 0;
                 }
-                QustionNumber = QustionNumber + 1;
+                QuestionNumber = QuestionNumber + 1;
                 Score.Text = score + "/15";
-                StageQuestion.Text = "Question " + QustionNumber;
+                StageQuestion.Text = "Question " + QuestionNumber;
                 GetWords();
             }
         }
@@ -330,7 +330,7 @@ namespace QuanoVel
                 ShuffleMode = "Off";
             }
 
-            line1 = NewshuffledList[QustionNumber - 1];
+            line1 = NewshuffledList[QuestionNumber - 1];
             Word.Text = line1.Split(',')[0];
             Word1.Text = line1.Split(',')[1];
             if (Word1.Text == " " || Word1.Text == null)
@@ -355,7 +355,7 @@ namespace QuanoVel
             }
             else
             {
-                RandomRowFucn();
+                RandomRowFunc();
                 GetRandomWords();
                 Word2F.IsVisible = true;
                 Word3F.IsVisible = true;
@@ -452,7 +452,7 @@ namespace QuanoVel
             reader.Dispose();
         }
         //RandomRow
-        private void RandomRowFucn()
+        private void RandomRowFunc()
         {
             var nameLists2 = new List<string>
             {
