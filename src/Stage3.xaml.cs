@@ -23,18 +23,18 @@ namespace QuanoVel
         private int scoring;
         private string ShuffleMode  = "On";
         private string PracticeMode = "Arabic";
-        private string line1;
+        private string currentLine;
         private string selectedLevel;
         private string SoundMode = "true";
         private bool NoSynonym = false;
-        private readonly string PracticeName1;
+        private readonly string CurrentPractice;
         private readonly string StageName;
 
         public Stage3(string practiceName,string stageName)
         {
             InitializeComponent();
             PracticeName.Text = practiceName + " - " + stageName;
-            PracticeName1 = practiceName;
+            CurrentPractice = practiceName;
             StageName = stageName;
             ReadSelectedLevel();
             ClickFunc();
@@ -187,7 +187,7 @@ namespace QuanoVel
                     scoring = 0;
                     Score.Text = score + "/30";
                 }
-                await Navigation.PushModalAsync(new Result(PracticeName1, StageName, score));
+                await Navigation.PushModalAsync(new Result(CurrentPractice, StageName, score));
             }
             else
             {
@@ -351,7 +351,7 @@ namespace QuanoVel
         private void GetWords()
         {
             var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
-            var stream1 = assembly1.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + PracticeName1 + ".txt");
+            var stream1 = assembly1.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + CurrentPractice + ".txt");
             StreamReader streamReader1 = new StreamReader(stream1);
             string fileContents1 = streamReader1.ReadToEnd();
             List<string> shuffledList;
@@ -379,16 +379,16 @@ namespace QuanoVel
                 NewshuffledList = Randomize(shuffledList);
                 ShuffleMode = "Off";
             }
-            line1 = NewshuffledList[QuestionNumber - 1];
+            currentLine = NewshuffledList[QuestionNumber - 1];
             
-            Word.Text = line1.Split(',')[0];
+            Word.Text = currentLine.Split(',')[0];
             if (PracticeMode == "Arabic")
             {
-                Word1.Text = line1.Split(',')[2];
+                Word1.Text = currentLine.Split(',')[2];
             }
             else
             {
-                Word1.Text = line1.Split(',')[1];
+                Word1.Text = currentLine.Split(',')[1];
             }
             
             if (Word1.Text == " " || Word1.Text == null)

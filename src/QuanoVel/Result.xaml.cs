@@ -22,7 +22,7 @@ namespace QuanoVel
         string Stage3Score;
         string PracticesScores;
         readonly string StageName;
-        readonly string PracticeName1;
+        readonly string CurrentPractice;
         bool Clicked = false;
         bool Closed = false;
         int AdNow = 1;
@@ -39,7 +39,7 @@ namespace QuanoVel
             {
                 MaxScore = 15;
             }
-            PracticeName1 = practiceName;
+            CurrentPractice = practiceName;
             NewScore = score;
             ReadSelectedLevel();
             PlayAds();
@@ -107,7 +107,7 @@ namespace QuanoVel
         {
             IFolder PracticesStages = await FileSystem.Current.LocalStorage.CreateFolderAsync(selectedLevel + "-practices-Score", CreationCollisionOption.OpenIfExists);
             PracticesScores = await ReadFileContent(selectedLevel + "-practices-Score.txt", PracticesStages);
-            int idx = Convert.ToInt32(PracticeName1.Split(' ')[1]);
+            int idx = Convert.ToInt32(CurrentPractice.Split(' ')[1]);
             string PracticeScore = PracticesScores.Split(',')[idx - 1];
             if (PracticeScore == null)
             {
@@ -179,7 +179,7 @@ namespace QuanoVel
             {
                 PracticeScore = Stage1Score + "/" + Stage2Score + "/" + BestScore.ToString();
             }
-            int Practice = Convert.ToInt32(PracticeName1.Split(' ')[1]);
+            int Practice = Convert.ToInt32(CurrentPractice.Split(' ')[1]);
             for (int i = 1; i <= 101; ++i)
             {
                 if (i == Practice)

@@ -23,18 +23,18 @@ namespace QuanoVel
         private int score;
         private int scoring;
         private string ShuffleMode = "On";
-        private string line1;
+        private string currentLine;
         private string selectedLevel;
         private string SoundMode = "true";
         private bool NoSynonym;
-        private readonly string PracticeName1;
+        private readonly string CurrentPractice;
         private readonly string StageName;
 
         public Stage1(string practiceName, string stageName)
         {
             InitializeComponent();
             PracticeName.Text = practiceName + " - " + stageName;
-            PracticeName1 = practiceName;
+            CurrentPractice = practiceName;
             StageName = stageName;
             ReadSelectedLevel();
             ClickFunc();
@@ -200,7 +200,7 @@ namespace QuanoVel
                     scoring = 0;
                     Score.Text = score + "/15";
                 }
-                await Navigation.PushModalAsync(new Result(PracticeName1, StageName, score));
+                await Navigation.PushModalAsync(new Result(CurrentPractice, StageName, score));
             }
             else
             {
@@ -348,7 +348,7 @@ namespace QuanoVel
         {
             var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
             var stream1 = assembly1.GetManifestResourceStream("QuanoVel." + selectedLevel + "." +
-                                                              PracticeName1 + ".txt");
+                                                              CurrentPractice + ".txt");
             var reader1 = new System.IO.StreamReader(stream1);
             var allConstants1 = reader1.ReadToEnd().ToString();
 
@@ -379,9 +379,9 @@ namespace QuanoVel
             }
 
             RandomRowFunc();
-            line1 = NewshuffledList[QuestionNumber - 1];
-            Word.Text = line1.Split(',')[0];
-            Word1.Text = line1.Split(',')[2];
+            currentLine = NewshuffledList[QuestionNumber - 1];
+            Word.Text = currentLine.Split(',')[0];
+            Word1.Text = currentLine.Split(',')[2];
 
             if (Word1.Text == " " || Word1.Text == null)
             {

@@ -18,10 +18,10 @@ namespace QuanoVel
         private List<string> NewshuffledList;
         private int score = 0;
         private int scoring = 0;
-        private string line1;
+        private string currentLine;
         private string selectedLevel;
         private int QuestionNumber = 1;
-        private readonly string PracticeName1;
+        private readonly string CurrentPractice;
         private readonly string StageName;
         string ShuffleMode = "On";
         string SoundMode = "true";
@@ -30,7 +30,7 @@ namespace QuanoVel
         {
             InitializeComponent();
             PracticeName.Text = practiceName + " - " + stageName;
-            PracticeName1 = practiceName;
+            CurrentPractice = practiceName;
             StageName = stageName;
             ReadSelectedLevel();
             ClickFunc();
@@ -180,7 +180,7 @@ namespace QuanoVel
                     scoring = 0;
                     Score.Text = score + "/15";
                 }
-                await Navigation.PushModalAsync(new Result(PracticeName1, StageName, score));
+                await Navigation.PushModalAsync(new Result(CurrentPractice, StageName, score));
             }
             else
             {
@@ -301,7 +301,7 @@ namespace QuanoVel
         private void GetWords()
         {
             var assembly = typeof(Stage1).GetTypeInfo().Assembly;
-            Stream stream = assembly.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + PracticeName1 + ".txt");
+            Stream stream = assembly.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + CurrentPractice + ".txt");
 
             var reader = new StreamReader(stream);
             var text = reader.ReadToEnd().ToString();
@@ -330,9 +330,9 @@ namespace QuanoVel
                 ShuffleMode = "Off";
             }
 
-            line1 = NewshuffledList[QuestionNumber - 1];
-            Word.Text = line1.Split(',')[0];
-            Word1.Text = line1.Split(',')[1];
+            currentLine = NewshuffledList[QuestionNumber - 1];
+            Word.Text = currentLine.Split(',')[0];
+            Word1.Text = currentLine.Split(',')[1];
             if (Word1.Text == " " || Word1.Text == null)
             {
                 NoSynonym = true;
