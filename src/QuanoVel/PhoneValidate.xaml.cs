@@ -15,7 +15,7 @@ namespace QuanoVel
         private string Otp;
         private string IsValidate;
         private readonly string PhoneNumber;
-        private int CountT;
+        private int CountdownSeconds;
         private bool _isTimerStart = true;
 
         public PhoneValidate(string phoneNumber)
@@ -41,7 +41,7 @@ namespace QuanoVel
         protected override async void OnAppearing()
         {
             Otp = RandomNumber(0, 999999).ToString();
-            await SendMassageAsync();
+            await SendMessageAsync();
         }
 
         private void EntryFocused(object sender, FocusEventArgs e)
@@ -84,12 +84,12 @@ namespace QuanoVel
             DisplayAlert("Alert", "New verification code has been sent", "ok");
             SendS.IsEnabled = false;
             ChangeP.IsEnabled = false;
-            SendMassageAsync();
-            CountT += 15;
-            var Count = CountT;
+            SendMessageAsync();
+            CountdownSeconds += 15;
+            var Count = CountdownSeconds;
 
 
-            Device.StartTimer(System.TimeSpan.FromSeconds(1), () =>
+            Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
 
                 SendS.Text = Count.ToString();
@@ -127,19 +127,19 @@ namespace QuanoVel
             Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
 
         }
-        public async System.Threading.Tasks.Task SendMassageAsync()
+        public async Task SendMessageAsync()
         {
 
             Twilio.TwilioClient.Init("YOUR_TWILIO_ACCOUNT_SID", "YOUR_TWILIO_AUTH_TOKEN");
 
-            string theMassage =  Otp + " is your verification code for Contoso Learning";
+            string message =  Otp + " is your verification code for Contoso Learning";
 
             try
             {
                 await Twilio.Rest.Api.V2010.Account.MessageResource.CreateAsync(
                 new Twilio.Types.PhoneNumber(PhoneNumber),
                 from: new Twilio.Types.PhoneNumber("+15550100000"),
-                body: theMassage);
+                body: message);
             }
             catch (Exception ex)
             {
@@ -148,9 +148,9 @@ namespace QuanoVel
         }
         async Task WritePhoneValidation()
         {
-            IFolder folder01 = await FileSystem.Current.LocalStorage.CreateFolderAsync("PhoneNumberValidation", CreationCollisionOption.OpenIfExists);
-            IFile file01 = await folder01.CreateFileAsync("PhoneNumberValidation.txt", CreationCollisionOption.ReplaceExisting);
-            await file01.WriteAllTextAsync(IsValidate);
+            IFolder folder = await FileSystem.Current.LocalStorage.CreateFolderAsync("PhoneNumberValidation", CreationCollisionOption.OpenIfExists);
+            IFile file = await folder.CreateFileAsync("PhoneNumberValidation.txt", CreationCollisionOption.ReplaceExisting);
+            await file.WriteAllTextAsync(IsValidate);
         }
 
         protected override bool OnBackButtonPressed()
