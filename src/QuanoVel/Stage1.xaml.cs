@@ -272,27 +272,27 @@ namespace QuanoVel
 
         public async Task WriteLastPractice(int lvl)
         {
-            var file = await FileSystem.Current.LocalStorage
+            var folder = await FileSystem.Current.LocalStorage
                 .CreateFolderAsync("LastPracticeLevel" + lvl, CreationCollisionOption.OpenIfExists);
 
-            var folder = await file.CreateFileAsync("LastPracticeLevel" + lvl + ".txt",
+            var file = await folder.CreateFileAsync("LastPracticeLevel" + lvl + ".txt",
                 CreationCollisionOption.ReplaceExisting);
 
-            await folder.WriteAllTextAsync(PracticeName.Text);
+            await file.WriteAllTextAsync(PracticeName.Text);
         }
 
         private async Task ReadSelectedLevel()
         {
-            var file = await FileSystem.Current.LocalStorage
+            var folder = await FileSystem.Current.LocalStorage
                 .CreateFolderAsync("SelectedLevel", CreationCollisionOption.OpenIfExists);
-            var f = await ReadFileContent("SelectedLevel.txt", file);
+            var text = await ReadFileContent("SelectedLevel.txt", folder);
 
-            if (f.Contains("1"))
+            if (text.Contains("1"))
             {
                 selectedLevel = "Level_1";
                 await WriteLastPractice(1);
             }
-            else if (f.Contains("2"))
+            else if (text.Contains("2"))
             {
                 selectedLevel = "Level_2";
                 await WriteLastPractice(2);
@@ -308,28 +308,28 @@ namespace QuanoVel
 
         public async Task WriteSound()
         {
-            var file = await FileSystem.Current.LocalStorage
+            var folder = await FileSystem.Current.LocalStorage
                 .CreateFolderAsync("SoundMode", CreationCollisionOption.OpenIfExists);
 
-            var folder = await file.CreateFileAsync("SoundMode.txt",
+            var file = await folder.CreateFileAsync("SoundMode.txt",
                 CreationCollisionOption.ReplaceExisting);
 
-            await folder.WriteAllTextAsync(SoundMode);
+            await file.WriteAllTextAsync(SoundMode);
         }
 
         private async Task ReadSound()
         {
-            var file = await FileSystem.Current.LocalStorage
+            var folder = await FileSystem.Current.LocalStorage
                 .CreateFolderAsync("SoundMode", CreationCollisionOption.OpenIfExists);
-            var f = await ReadFileContent("SoundMode.txt", file);
+            var text = await ReadFileContent("SoundMode.txt", folder);
 
-            if (f == null)
+            if (text == null)
             {
                 SoundMode = "true";
             }
             else
             {
-                SoundMode = f;
+                SoundMode = text;
             }
 
             if (SoundMode == "false")
@@ -346,29 +346,29 @@ namespace QuanoVel
 
         private void GetWords()
         {
-            var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
-            var stream1 = assembly1.GetManifestResourceStream("QuanoVel." + selectedLevel + "." +
-                                                              CurrentPractice + ".txt");
-            var reader1 = new System.IO.StreamReader(stream1);
-            var allConstants1 = reader1.ReadToEnd().ToString();
+            var assembly = typeof(Stage1).GetTypeInfo().Assembly;
+            var stream = assembly.GetManifestResourceStream("QuanoVel." + selectedLevel + "." +
+                                                            CurrentPractice + ".txt");
+            var reader = new System.IO.StreamReader(stream);
+            var text = reader.ReadToEnd();
 
             var wordsListStage = new List<string>
             {
-                allConstants1.Split('\n')[0],
-                allConstants1.Split('\n')[1],
-                allConstants1.Split('\n')[2],
-                allConstants1.Split('\n')[3],
-                allConstants1.Split('\n')[4],
-                allConstants1.Split('\n')[5],
-                allConstants1.Split('\n')[6],
-                allConstants1.Split('\n')[7],
-                allConstants1.Split('\n')[8],
-                allConstants1.Split('\n')[9],
-                allConstants1.Split('\n')[10],
-                allConstants1.Split('\n')[11],
-                allConstants1.Split('\n')[12],
-                allConstants1.Split('\n')[13],
-                allConstants1.Split('\n')[14]
+                text.Split('\n')[0],
+                text.Split('\n')[1],
+                text.Split('\n')[2],
+                text.Split('\n')[3],
+                text.Split('\n')[4],
+                text.Split('\n')[5],
+                text.Split('\n')[6],
+                text.Split('\n')[7],
+                text.Split('\n')[8],
+                text.Split('\n')[9],
+                text.Split('\n')[10],
+                text.Split('\n')[11],
+                text.Split('\n')[12],
+                text.Split('\n')[13],
+                text.Split('\n')[14]
             };
 
             // Shuffle the list
@@ -391,7 +391,7 @@ namespace QuanoVel
                 Word3F.IsVisible = false;
                 Word4F.IsVisible = false;
                 Word1.Text = "No synonym!!";
-                Device.StartTimer(TimeSpan.FromMilliseconds(500f), () =>
+                Device.StartTimer(TimeSpan.FromMilliseconds(500), () =>
                 {
                     scoring++;
                     Word1F.BackgroundColor = Color.FromHex("#E7641A");
@@ -432,22 +432,22 @@ namespace QuanoVel
             Word3.TextColor = Color.Black;
             Word4.TextColor = Color.Black;
 
-            reader1.Dispose();
+            reader.Dispose();
         }
 
         private void GetRandomWords()
         {
-            var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
-            var stream1 = assembly1.GetManifestResourceStream("QuanoVel.AllWords.AllWords.txt");
-            var reader1 = new System.IO.StreamReader(stream1);
-            var allConstants1 = reader1.ReadToEnd().ToString();
-            var randomWord = allConstants1.Split('\n')[rnd.Next(0, 1515)];
+            var assembly = typeof(Stage1).GetTypeInfo().Assembly;
+            var stream = assembly.GetManifestResourceStream("QuanoVel.AllWords.AllWords.txt");
+            var reader = new System.IO.StreamReader(stream);
+            var text = reader.ReadToEnd();
+            var randomWord = text.Split('\n')[rnd.Next(0, 1515)];
             Word2.Text = randomWord.Split(',')[2];
 
-            var randomWord1 = allConstants1.Split('\n')[rnd.Next(1515, 3030)];
+            var randomWord1 = text.Split('\n')[rnd.Next(1515, 3030)];
             Word3.Text = randomWord1.Split(',')[2];
 
-            var randomWord2 = allConstants1.Split('\n')[rnd.Next(3030, 4545)];
+            var randomWord2 = text.Split('\n')[rnd.Next(3030, 4545)];
             Word4.Text = randomWord2.Split(',')[2];
 
             if (Word2.Text == " " || Word2.Text == null || Word2.Text == Word1.Text)
@@ -480,7 +480,7 @@ namespace QuanoVel
             else
                 Word4.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
 
-            reader1.Dispose();
+            reader.Dispose();
         }
 
         private void RandomRowFunc()
