@@ -206,11 +206,11 @@ namespace QuanoVel
         public static List<string> Randomize(List<string> list)
         {
             
-            byte[] array = new byte[list.Count];
-            rng.NextBytes(array);
-            string[] array2 = list.ToArray();
-            Array.Sort(array, array2);
-            return array2.ToList();
+            byte[] randomBytes = new byte[list.Count];
+            rng.NextBytes(randomBytes);
+            string[] listArray = list.ToArray();
+            Array.Sort(randomBytes, listArray);
+            return listArray.ToList();
         }
         public static async Task<string> ReadFileContent(string fileName, IFolder rootFolder)
         {
@@ -226,8 +226,8 @@ namespace QuanoVel
         }
         public async Task WriteLastPractice(int lvl)
         {
-            var folder = await FileSystem.Current.LocalStorage.CreateFolderAsync("LastPracticeLevel" + (lvl), CreationCollisionOption.OpenIfExists);
-            var file = await folder.CreateFileAsync("LastPracticeLevel" + (lvl) + ".txt", CreationCollisionOption.ReplaceExisting);
+            var folder = await FileSystem.Current.LocalStorage.CreateFolderAsync("LastPracticeLevel" + lvl, CreationCollisionOption.OpenIfExists);
+            var file = await folder.CreateFileAsync("LastPracticeLevel" + lvl + ".txt", CreationCollisionOption.ReplaceExisting);
 
             await file.WriteAllTextAsync(PracticeName.Text);
         }
@@ -304,8 +304,8 @@ namespace QuanoVel
             Stream stream = assembly.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + CurrentPractice + ".txt");
 
             var reader = new StreamReader(stream);
-            var text = reader.ReadToEnd().ToString();
-            List<string> nameLists1 = new List<string>
+            var text = reader.ReadToEnd();
+            List<string> wordsListStage = new List<string>
             {
                 text.Split('\n')[0],
                 text.Split('\n')[1],
@@ -326,7 +326,7 @@ namespace QuanoVel
 
             if (ShuffleMode == "On")
             {
-                NewshuffledList = Randomize(nameLists1);
+                NewshuffledList = Randomize(wordsListStage);
                 ShuffleMode = "Off";
             }
 
@@ -394,19 +394,19 @@ namespace QuanoVel
         private void GetRandomWords()
         {
             var assembly = typeof(Stage1).GetTypeInfo().Assembly;
-            Stream stream = assembly.GetManifestResourceStream("QuanoVel." + "AllWords" + "." + "AllWords" + ".txt");
+            Stream stream = assembly.GetManifestResourceStream("QuanoVel.AllWords.AllWords.txt");
 
             var reader = new StreamReader(stream);
-            var text = reader.ReadToEnd().ToString();
+            var text = reader.ReadToEnd();
 
-            var AllWords = text.Split('\n')[rnd.Next(0, 1515)];
-            Word2.Text = AllWords.Split(',')[1];
+            var randomWord = text.Split('\n')[rnd.Next(0, 1515)];
+            Word2.Text = randomWord.Split(',')[1];
 
-            var AllWords1 = text.Split('\n')[rnd.Next(1515, 3030)];
-            Word3.Text = AllWords1.Split(',')[1];
+            var randomWord1 = text.Split('\n')[rnd.Next(1515, 3030)];
+            Word3.Text = randomWord1.Split(',')[1];
 
-            var AllWords2 = text.Split('\n')[rnd.Next(3030, 4545)];
-            Word4.Text = AllWords2.Split(',')[1];
+            var randomWord2 = text.Split('\n')[rnd.Next(3030, 4545)];
+            Word4.Text = randomWord2.Split(',')[1];
 
             if (Word2.Text == " " || Word2.Text == null || Word2.Text == Word1.Text)
             {
@@ -454,18 +454,11 @@ namespace QuanoVel
         //RandomRow
         private void RandomRowFunc()
         {
-            var nameLists2 = new List<string>
-            {
-            "0",
-            "1",
-            "2",
-            "3",
-            };
-            var Randomize2 = Randomize(nameLists2);
-            Random1.FontSize = Convert.ToInt32(Randomize2[0]);
-            Random2.FontSize = Convert.ToInt32(Randomize2[1]);
-            Random3.FontSize = Convert.ToInt32(Randomize2[2]);
-            Random4.FontSize = Convert.ToInt32(Randomize2[3]);
+            var randomList = Randomize(new List<string> { "0", "1", "2", "3" });
+            Random1.FontSize = Convert.ToInt32(randomList[0]);
+            Random2.FontSize = Convert.ToInt32(randomList[1]);
+            Random3.FontSize = Convert.ToInt32(randomList[2]);
+            Random4.FontSize = Convert.ToInt32(randomList[3]);
         }
     }
 }
