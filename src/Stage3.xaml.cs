@@ -154,10 +154,10 @@ namespace QuanoVel
             {
                 if (SoundMode == "true")
                 {
-                    var correctOutPutAudio = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
-                    ISimpleAudioPlayer simpleOut = CrossSimpleAudioPlayer.Current;
-                    simpleOut.Load(correctOutPutAudio);
-                    simpleOut.Play();
+                    var audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
+                    ISimpleAudioPlayer player = CrossSimpleAudioPlayer.Current;
+                    player.Load(audioStream);
+                    player.Play();
                 }
                 uint timeout = 50;
                 await Word1F.TranslateTo(-15, 0, timeout);
@@ -172,10 +172,10 @@ namespace QuanoVel
             {
                 if (SoundMode == "true")
                 {
-                    var correctOutPutAudio = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
-                    ISimpleAudioPlayer simpleOut = CrossSimpleAudioPlayer.Current;
-                    simpleOut.Load(correctOutPutAudio);
-                    simpleOut.Play();
+                    var audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
+                    ISimpleAudioPlayer player = CrossSimpleAudioPlayer.Current;
+                    player.Load(audioStream);
+                    player.Play();
                 }
             }
             await Task.Delay(1000);
@@ -215,9 +215,8 @@ namespace QuanoVel
 
         private async void ShowExitDialog()
         {
-            var R = await DisplayAlert("Do you want to exit the Quiz?", "You will lose all your progress in this Quiz", "Yes", "No");
-            if(R)
-            animationView.Play();
+            if (await DisplayAlert("Do you want to exit the Quiz?", "You will lose all your progress in this Quiz", "Yes", "No"))
+                animationView.Play();
         }
         
         private static readonly Random rng = new Random();
@@ -240,11 +239,11 @@ namespace QuanoVel
 
         public static async Task<string> ReadFileContent(string fileName, IFolder rootFolder)
         {
-            ExistenceCheckResult folderexist = await rootFolder.CheckExistsAsync(fileName);
+            ExistenceCheckResult doesFileExist = await rootFolder.CheckExistsAsync(fileName);
             string content = null;
 
             // if the file already exists read the content
-            if (folderexist == ExistenceCheckResult.FileExists)
+            if (doesFileExist == ExistenceCheckResult.FileExists)
             {
                 content = await (await rootFolder.GetFileAsync(fileName)).ReadAllTextAsync();
             }
@@ -256,9 +255,9 @@ namespace QuanoVel
             IFolder rootFolder = await FileSystem.Current.LocalStorage
                 .CreateFolderAsync("LastPracticeLevel"+lvl,
                     CreationCollisionOption.OpenIfExists);
-            IFile jsonFile = await rootFolder.CreateFileAsync("LastPracticeLevel" + lvl + ".txt",
+            IFile file = await rootFolder.CreateFileAsync("LastPracticeLevel" + lvl + ".txt",
                 CreationCollisionOption.ReplaceExisting);
-            await jsonFile.WriteAllTextAsync(PracticeName.Text);
+            await file.WriteAllTextAsync(PracticeName.Text);
         }
         
         private async Task ReadSelectedLevel()
@@ -267,13 +266,13 @@ namespace QuanoVel
                 .CreateFolderAsync("SelectedLevel",
                     CreationCollisionOption.OpenIfExists);
 
-            var Name = await ReadFileContent("SelectedLevel.txt", rootFolder);
-            if (Name.Contains("1"))
+            var text = await ReadFileContent("SelectedLevel.txt", rootFolder);
+            if (text.Contains("1"))
             {
                 selectedLevel = "Level_1";
                 await WriteLastPractice(1);
             }
-            else if (Name.Contains("2"))
+            else if (text.Contains("2"))
             {
                 selectedLevel = "Level_2";
                 await WriteLastPractice(2);
@@ -312,9 +311,9 @@ namespace QuanoVel
             IFolder rootFolder = await FileSystem.Current.LocalStorage
                 .CreateFolderAsync("SoundMode",
                     CreationCollisionOption.OpenIfExists);
-            IFile jsonFile = await rootFolder.CreateFileAsync("SoundMode.txt",
+            IFile file = await rootFolder.CreateFileAsync("SoundMode.txt",
                 CreationCollisionOption.ReplaceExisting);
-            await jsonFile.WriteAllTextAsync(SoundMode);
+            await file.WriteAllTextAsync(SoundMode);
         }
 
         private async Task ReadSound()
@@ -324,15 +323,15 @@ namespace QuanoVel
                 .CreateFolderAsync("SoundMode",
                     CreationCollisionOption.OpenIfExists);
 
-            var Name = await ReadFileContent("SoundMode.txt", rootFolder);
+            var text = await ReadFileContent("SoundMode.txt", rootFolder);
 
-            if (Name == null)
+            if (text == null)
             {
                 SoundMode = "true";
             }
             else
             {
-                SoundMode = Name;
+                SoundMode = text;
             }
             
                 if(SoundMode == "false")
@@ -350,33 +349,29 @@ namespace QuanoVel
         
         private void GetWords()
         {
-            var assembly1 = typeof(Stage1).GetTypeInfo().Assembly;
-            var stream1 = assembly1.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + CurrentPractice + ".txt");
-            StreamReader streamReader1 = new StreamReader(stream1);
-            string fileContents1 = streamReader1.ReadToEnd();
-            List<string> shuffledList;
-            {
-                List<string> line = new List<string>();
-                line.Add(fileContents1.Split('\n')[0]);
-                line.Add(fileContents1.Split('\n')[1]);
-                line.Add(fileContents1.Split('\n')[2]);
-                line.Add(fileContents1.Split('\n')[3]);
-                line.Add(fileContents1.Split('\n')[4]);
-                line.Add(fileContents1.Split('\n')[5]);
-                line.Add(fileContents1.Split('\n')[6]);
-                line.Add(fileContents1.Split('\n')[7]);
-                line.Add(fileContents1.Split('\n')[8]);
-                line.Add(fileContents1.Split('\n')[9]);
-                line.Add(fileContents1.Split('\n')[10]);
-                line.Add(fileContents1.Split('\n')[11]);
-                line.Add(fileContents1.Split('\n')[12]);
-                line.Add(fileContents1.Split('\n')[13]);
-                line.Add(fileContents1.Split('\n')[14]);
-                shuffledList = line;
-            }
+            var assembly = typeof(Stage1).GetTypeInfo().Assembly;
+            var stream = assembly.GetManifestResourceStream("QuanoVel." + selectedLevel + "." + CurrentPractice + ".txt");
+            StreamReader streamReader = new StreamReader(stream);
+            string fileContents = streamReader.ReadToEnd();
+            List<string> wordsListStage = new List<string>();
+            wordsListStage.Add(fileContents.Split('\n')[0]);
+            wordsListStage.Add(fileContents.Split('\n')[1]);
+            wordsListStage.Add(fileContents.Split('\n')[2]);
+            wordsListStage.Add(fileContents.Split('\n')[3]);
+            wordsListStage.Add(fileContents.Split('\n')[4]);
+            wordsListStage.Add(fileContents.Split('\n')[5]);
+            wordsListStage.Add(fileContents.Split('\n')[6]);
+            wordsListStage.Add(fileContents.Split('\n')[7]);
+            wordsListStage.Add(fileContents.Split('\n')[8]);
+            wordsListStage.Add(fileContents.Split('\n')[9]);
+            wordsListStage.Add(fileContents.Split('\n')[10]);
+            wordsListStage.Add(fileContents.Split('\n')[11]);
+            wordsListStage.Add(fileContents.Split('\n')[12]);
+            wordsListStage.Add(fileContents.Split('\n')[13]);
+            wordsListStage.Add(fileContents.Split('\n')[14]);
             if (ShuffleMode == "On")
             {
-                NewshuffledList = Randomize(shuffledList);
+                NewshuffledList = Randomize(wordsListStage);
                 ShuffleMode = "Off";
             }
             currentLine = NewshuffledList[QuestionNumber - 1];
@@ -449,7 +444,7 @@ namespace QuanoVel
             Word2.TextColor = Color.Black;
             Word3.TextColor = Color.Black;
             Word4.TextColor = Color.Black;
-            streamReader1.Dispose();
+            streamReader.Dispose();
         }
 
         private void GetRandomWords()
