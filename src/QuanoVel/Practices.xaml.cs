@@ -212,7 +212,7 @@ namespace QuanoVel
             string text = "";
             using (var reader = new System.IO.StreamReader(stream))
             {
-                text = reader.ReadToEnd().ToString();
+                text = reader.ReadToEnd();
             }
             List<string> list = new List<string>();
             list.Add(text.Split('\n')[0]);
@@ -281,11 +281,11 @@ namespace QuanoVel
         }
         public static List<string> Randomize(List<string> list)
         {
-            byte[] array = new byte[list.Count];
-            rng.NextBytes(array);
-            string[] array2 = list.ToArray();
-            Array.Sort(array, array2);
-            return array2.ToList();
+            byte[] randomBytes = new byte[list.Count];
+            rng.NextBytes(randomBytes);
+            string[] listArray = list.ToArray();
+            Array.Sort(randomBytes, listArray);
+            return listArray.ToList();
         }
 
         private void WordFlip(object sender, EventArgs e)
@@ -328,8 +328,8 @@ namespace QuanoVel
 
         public async Task WriteLastPractice(int lvl)
         {
-            IFolder pathFolder = await PCLStorage.FileSystem.Current.LocalStorage.CreateFolderAsync("LastPracticeLevel" + lvl.ToString(), CreationCollisionOption.OpenIfExists);
-            IFile file = await pathFolder.CreateFileAsync("LastPracticeLevel" + lvl.ToString()+".txt", CreationCollisionOption.ReplaceExisting);
+            IFolder pathFolder = await PCLStorage.FileSystem.Current.LocalStorage.CreateFolderAsync("LastPracticeLevel" + lvl, CreationCollisionOption.OpenIfExists);
+            IFile file = await pathFolder.CreateFileAsync("LastPracticeLevel" + lvl+".txt", CreationCollisionOption.ReplaceExisting);
             await file.WriteAllTextAsync(PracticeName.Text);
         }
         private async Task ReadSelectedLevel()
@@ -355,18 +355,18 @@ namespace QuanoVel
         }
         public static async Task<string> ReadFileContent(string fileName, IFolder rootFolder)
         {
-            ExistenceCheckResult exitstenceResult = await rootFolder.CheckExistsAsync(fileName);
-            string nfc = null;
+            ExistenceCheckResult existenceResult = await rootFolder.CheckExistsAsync(fileName);
+            string text = null;
 
-            if (exitstenceResult == ExistenceCheckResult.FileExists)
+            if (existenceResult == ExistenceCheckResult.FileExists)
             {
                 // retrieve the file directly
                 IFile file = await rootFolder.GetFileAsync(fileName);
 
                 // read the file contents
-                nfc = await file.ReadAllTextAsync();
+                text = await file.ReadAllTextAsync();
             }
-            return nfc;
+            return text;
         }
     }
 }
