@@ -15,7 +15,7 @@ namespace QuanoVel
         string ArabicWord;
         string SynonymWord;
         bool Skip = false;
-        bool repeted = false;
+        bool repeated = false;
         string keyWord = "";
         int limit = 25;
         public Dictionary()
@@ -23,7 +23,7 @@ namespace QuanoVel
             InitializeComponent();
             innerG.Children.Clear();
             Skip = false;
-            repeted = false;
+            repeated = false;
             GetWords();
         }
         private void DictionaryList_Scrolled(object sender, ScrolledEventArgs e)
@@ -46,7 +46,7 @@ namespace QuanoVel
                 keyWord = "";
                 innerG.Children.Clear();
                 Skip = false;
-                repeted = false;
+                repeated = false;
                 limit = 25;
                 GetWords();
             }
@@ -56,7 +56,7 @@ namespace QuanoVel
             keyWord = DictionarySearchBar.Text.ToLower();
             innerG.Children.Clear();
             Skip = false;
-            repeted = false;
+            repeated = false;
             limit = 25;
             GetWords();
         }
@@ -70,7 +70,7 @@ namespace QuanoVel
         private void GetWords()
         {
             StreamReader reader = new StreamReader(this.GetType().GetTypeInfo().Assembly.GetManifestResourceStream("QuanoVel.AllWords.AllWords.txt"));
-            string[] allTheLines = reader.ReadToEnd().ToString().Split('\n');
+            string[] allTheLines = reader.ReadToEnd().Split('\n');
             reader.Dispose();
             List<DataObject> Found = new List<DataObject> ();
             foreach(string line in allTheLines)
@@ -86,19 +86,19 @@ namespace QuanoVel
                     }
                     else
                     {
-                        repeted = false;
-                        foreach (var ff in Found.ToArray())
+                        repeated = false;
+                        foreach (var word in Found)
                         {
-                            Console.WriteLine($"{EnglishWord} / {ff.EnglishWord}");
-                            if (EnglishWord == ff.EnglishWord && SynonymWord == ff.SynonymWord && ArabicWord == ff.ArabicWord)
+                            Console.WriteLine($"{EnglishWord} / {word.EnglishWord}");
+                            if (EnglishWord == word.EnglishWord && SynonymWord == word.SynonymWord && ArabicWord == word.ArabicWord)
                             {
-                                repeted = true;
+                                repeated = true;
                             }
                         }
-                        if (!repeted)
+                        if (!repeated)
                         {
                             Found.Add(new DataObject { EnglishWord = EnglishWord, SynonymWord = SynonymWord, ArabicWord = ArabicWord });
-                            repeted = false;
+                            repeated = false;
                         }
                     }
                     if (Found.Count >= limit)
@@ -113,11 +113,11 @@ namespace QuanoVel
             {
                 for (int i = 0; i < Found.Count; i++)
                 {
-                    innerG.Children.Add(new Label { Text = Found.ToArray()[i].EnglishWord, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center }, 0, i);
+                    innerG.Children.Add(new Label { Text = Found[i].EnglishWord, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center }, 0, i);
                     innerG.Children.Add(new BoxView { WidthRequest = 1, BackgroundColor = Color.FromHex("#E7641A"), HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.FillAndExpand }, 1, i);
-                    innerG.Children.Add(new Label { Text = Found.ToArray()[i].SynonymWord, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center}, 2, i);
+                    innerG.Children.Add(new Label { Text = Found[i].SynonymWord, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center}, 2, i);
                     innerG.Children.Add(new BoxView { WidthRequest = 1, BackgroundColor = Color.FromHex("#E7641A"), HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.FillAndExpand }, 3, i);
-                    innerG.Children.Add(new Label { Text = Found.ToArray()[i].ArabicWord, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center}, 4, i);
+                    innerG.Children.Add(new Label { Text = Found[i].ArabicWord, TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center}, 4, i);
                 }
             }
             else
