@@ -199,8 +199,8 @@ namespace QuanoVel
 
         private async Task ReadSelectedLevel()
         {
-            IFolder ISelectedLevel = await FileSystem.Current.LocalStorage.CreateFolderAsync("SelectedLevel", CreationCollisionOption.OpenIfExists);
-            string SelectedLevel = await ReadFileContent("SelectedLevel.txt", ISelectedLevel);
+            IFolder selectedLevelFolder = await FileSystem.Current.LocalStorage.CreateFolderAsync("SelectedLevel", CreationCollisionOption.OpenIfExists);
+            string SelectedLevel = await ReadFileContent("SelectedLevel.txt", selectedLevelFolder);
             if (SelectedLevel.Contains("1"))
             {
                 selectedLevel = "Level_1";
