@@ -5,7 +5,7 @@ using Xunit;
 
 namespace QuanoVel.Tests
 {
-    public class JoinsTests : PhoneTest
+    public class PhoneCheckResultAndSoundTests : PhoneTest
     {
         string Code() => Regex.Match(Phone.Messages.Last(m => m.StartsWith("SMS to +972501234567: ")), @": (\d+) is your").Groups[1].Value;
 
