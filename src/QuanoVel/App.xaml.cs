@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using PCLStorage;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -25,6 +27,19 @@ namespace QuanoVel
                 {
                     await PopupNavigation.Instance.PushAsync(new PhoneValidate(phoneNumber));
                 }
+            }
+        }
+
+        /// <summary>Waits for a page's loading, which its constructor can't await, and shows its error rather than losing it.</summary>
+        public static async void ShowError(Page page, Task loading)
+        {
+            try
+            {
+                await loading;
+            }
+            catch (Exception ex)
+            {
+                await page.DisplayAlert("Alert", "Error :" + ex.Message, "ok");
             }
         }
     }

@@ -17,7 +17,7 @@ namespace QuanoVel
         public PracticePage()
         {
             InitializeComponent();
-            ReadSelectedLevel();
+            App.ShowError(this, ReadSelectedLevel());
         }
 
         private async Task ReadSelectedLevel()

@@ -30,7 +30,7 @@ namespace QuanoVel
             ClickFunc();
             PracticeName.Text = practiceName;
             WordNumber.Text = WordNow.ToString() + "/15";
-            ReadSelectedLevel();
+            App.ShowError(this, ReadSelectedLevel());
         }
         private async Task FlipButton()
         {

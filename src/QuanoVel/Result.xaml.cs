@@ -41,7 +41,7 @@ namespace QuanoVel
             }
             CurrentPractice = practiceName;
             NewScore = score;
-            ReadSelectedLevel();
+            App.ShowError(this, ReadSelectedLevel());
             PlayAds();
             Device.StartTimer(TimeSpan.FromSeconds(7), () =>
             {
@@ -214,7 +214,7 @@ namespace QuanoVel
                 selectedLevel = "Level_3";
             }
 
-            ReadScore();
+            await ReadScore();
         }
 
         public static async Task<string> ReadFileContent(string fileName, IFolder rootFolder)

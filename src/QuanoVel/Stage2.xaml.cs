@@ -32,10 +32,10 @@ namespace QuanoVel
             PracticeName.Text = practiceName + " - " + stageName;
             CurrentPractice = practiceName;
             StageName = stageName;
-            ReadSelectedLevel();
+            App.ShowError(this, ReadSelectedLevel());
             ClickFunc();
             Score.Text = score + "/15";
-            ReadSound();
+            App.ShowError(this, ReadSound());
             StageQuestion.Text = "Question " + QuestionNumber;
         }
         private void ClickFunc()

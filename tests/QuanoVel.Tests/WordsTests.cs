@@ -151,6 +151,21 @@ namespace QuanoVel.Tests
         }
 
         [Fact]
+        public void PagesTellWhenTheLevelOrTheScoresCannotBeRead()
+        {
+            Start();
+            var pages = new System.Func<Page>[] { () => new PracticePage(), () => new Practices("Practice 1"),
+                () => new Stage1("Practice 1", "Stage 1"), () => new Stage2("Practice 1", "Stage 2"), () => new Stage3("Practice 1", "Stage 3"),
+                () => { Save("SelectedLevel", "Level 1"); return new Result("Practice 1", "Stage 1", 5); } };
+            foreach (var page in pages)
+            {
+                Phone.App.MainPage.Navigation.PushModalAsync(page());
+                Assert.Contains("[alert] Alert: Error :Object reference not set to an instance of an object.", Run("show"));
+                Run("answer ok");
+            }
+        }
+
+        [Fact]
         public void DictionaryListsSearchesAndLoadsMore()
         {
             Start();
