@@ -56,9 +56,13 @@ namespace QuanoVel
             
         }
         int AdNow = 1;
+        bool AdsPlaying;
         private void PlayAds() {
+            AdsPlaying = true;
             Device.StartTimer(TimeSpan.FromSeconds(2.5), () =>
             {
+                if (!ImageAds.IsEnabled)
+                    return AdsPlaying = false;
                 switch (AdNow)
                 {
                     case 1:
@@ -116,7 +120,8 @@ namespace QuanoVel
            
 
             ImageAds.IsEnabled = true;
-
+            if (!AdsPlaying)
+                PlayAds();
         }
         void IGLogo_Clicked(object sender, EventArgs e)
         {

@@ -26,6 +26,8 @@ namespace QuanoVel.Tests
             Run("tap SigmaWeb", "tap FBLogo");
             Assert.Equal(new[] { "open http://www.company.example/index.html", "open https://www.facebook.com/000000000000000/" }, Phone.Messages);
             Assert.StartsWith("== SelectLevel", Run("tap StartImg"));
+            Assert.Contains("Image ImageAds [ad1.jpg]", Run("wait 2.6", "back"));
+            Assert.Contains("Image ImageAds [ad2.jpg]", Run("wait 2.6"));
         }
 
         [Fact]
