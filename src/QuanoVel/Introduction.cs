@@ -10,6 +10,8 @@ namespace QuanoVel
     public partial class Introduction : CarouselPage
     {
         bool Turn;
+        bool Shown;
+        bool Flipping;
         public Introduction()
         {
             InitializeComponent();
@@ -19,12 +21,25 @@ namespace QuanoVel
                 clickHere1.Play();
                 return false;
             });
+        }
+        protected override void OnAppearing()
+        {
+            Shown = true;
+            if (Flipping)
+                return;
+            Flipping = true;
             Device.StartTimer(TimeSpan.FromSeconds(2), () =>
             {
+                if (!Shown)
+                    return Flipping = false;
                 if (Word1_1.IsEnabled)
                     FlipButton();
                 return true;
             });
+        }
+        protected override void OnDisappearing()
+        {
+            Shown = false;
         }
         private async Task FlipButton()
         {

@@ -48,11 +48,17 @@ namespace QuanoVel.Tests
             Run("tap Information", "tap tutorial");
             Assert.StartsWith("== Introduction Step 2", Run("tap Level1"));
             Assert.StartsWith("== Introduction Step 3", Run("tap next"));
+            var word = Find<Label>("WordEng");
+            int Sides() => Enumerable.Range(0, 5).Select(_ => Run("wait 1") != null && word.IsVisible).Distinct().Count();
+            Assert.Equal(2, Sides());
             Assert.StartsWith("== Introduction Step 4", Run("tap Play"));
             Run("tap Word1F");
             Assert.Equal("1", Text("Score"));
             Assert.StartsWith("== Introduction Step 5", Run("wait 1.2"));
             Assert.StartsWith("== MainPage", Run("tap Let's start!"));
+            Assert.Equal(1, Sides());
+            Phone.App.MainPage.Navigation.PopModalAsync();
+            Assert.Equal(2, Sides());
         }
 
         [Fact]
