@@ -165,7 +165,7 @@ namespace QuanoVel
 
                 if (SoundMode == "true")
                 {
-                    var stream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
+                    using var stream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
                     var player = CrossSimpleAudioPlayer.Current;
                     player.Load(stream);
                     player.Play();
@@ -183,7 +183,7 @@ namespace QuanoVel
             {
                 if (SoundMode == "true")
                 {
-                    var stream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
+                    using var stream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
                     var player = CrossSimpleAudioPlayer.Current;
                     player.Load(stream);
                     player.Play();

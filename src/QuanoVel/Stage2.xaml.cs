@@ -149,7 +149,7 @@ namespace QuanoVel
             {
                 if (SoundMode == "true")
                 {
-                    Stream audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
+                    using Stream audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
                     var player = CrossSimpleAudioPlayer.Current;
                     player.Load(audioStream);
                     player.Play();
@@ -165,7 +165,7 @@ namespace QuanoVel
             }
             else if (scoring == 1 && SoundMode == "true")
             {
-                Stream audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
+                using Stream audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
                 var player = CrossSimpleAudioPlayer.Current;
                 player.Load(audioStream);
                 player.Play();

@@ -154,7 +154,7 @@ namespace QuanoVel
             {
                 if (SoundMode == "true")
                 {
-                    var audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
+                    using var audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound wrong.wav");
                     ISimpleAudioPlayer player = CrossSimpleAudioPlayer.Current;
                     player.Load(audioStream);
                     player.Play();
@@ -172,7 +172,7 @@ namespace QuanoVel
             {
                 if (SoundMode == "true")
                 {
-                    var audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
+                    using var audioStream = assembly.GetManifestResourceStream("QuanoVel.Sounds.game sound correct.wav");
                     ISimpleAudioPlayer player = CrossSimpleAudioPlayer.Current;
                     player.Load(audioStream);
                     player.Play();
