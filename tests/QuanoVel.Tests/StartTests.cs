@@ -49,7 +49,7 @@ namespace QuanoVel.Tests
             Assert.StartsWith("== Introduction Step 2", Run("tap Level1"));
             Assert.StartsWith("== Introduction Step 3", Run("tap next"));
             var word = Find<Label>("WordEng");
-            int Sides() => Enumerable.Range(0, 5).Select(_ => Run("wait 1") != null && word.IsVisible).Distinct().Count();
+            int Sides() => Enumerable.Range(0, 5).Select(_ => { Run("wait 1"); return word.IsVisible; }).Distinct().Count();
             Assert.Equal(2, Sides());
             Assert.StartsWith("== Introduction Step 4", Run("tap Play"));
             Run("tap Word1F");
